@@ -1380,6 +1380,11 @@ namespace MediaPortal.GUI.ShowTimesGUI
             {
                 GUIControl.HideControl(GetID, poster.GetID);
                 GUIControl.HideControl(GetID, posterBorder.GetID);
+
+                // The list takes the poster's place again.
+                GUIControl.ShowControl(GetID, facadeView.GetID);
+                facadeView.Disabled = false;
+                facadeView.Focusable = true;
             }
             GUIControl.HideControl(GetID, btnShowTimes.GetID);
             GUIControl.HideControl(GetID, btnPlayTrailer.GetID);
@@ -1576,13 +1581,13 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 // Always switch back to the layout selected by user
                 if (mapSettings.ViewAs == 0)
                 {
-                    GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
+                    GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
                     mapSettings.ViewAs = 0;
                 }
                 else if (mapSettings.ViewAs == 1)
                 {
-                    GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
+                    GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
                     mapSettings.ViewAs = 1;
                 }
@@ -1659,13 +1664,13 @@ namespace MediaPortal.GUI.ShowTimesGUI
             // Always switch back to the layout selected by user
             if (mapSettings.ViewAs == 0)
             {
-                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
+                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
                 mapSettings.ViewAs = 0;
             }
             else if (mapSettings.ViewAs == 1)
             {
-                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
+                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
                 mapSettings.ViewAs = 1;
             }
@@ -1741,13 +1746,13 @@ namespace MediaPortal.GUI.ShowTimesGUI
             // Always switch back to the layout selected by user
             if (mapSettings.ViewAs == 0)
             {
-                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
+                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
                 mapSettings.ViewAs = 0;
             }
             else if (mapSettings.ViewAs == 1)
             {
-                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
+                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
                 mapSettings.ViewAs = 1;
             }
@@ -2203,7 +2208,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 HideMovieControls(true);
                 GUIPropertyManager.SetProperty("#st_title", selectedMovieName);
                 PublishArtwork(selectedMovieName);
-                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
+                GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
                 // Only theaters that show the selected movie are listed. ShowTheatersView also
                 // adds the all-theaters entry because a movie is selected.

@@ -61,6 +61,11 @@ namespace MediaPortal
         {
             int number = 0;
             bool numbered = command.Length > 1 && Int32.TryParse(command[1], out number);
+            if (GUIWindowManager.ActiveWindow != window.GetID && "click select back rclick".Split(' ').Contains(command[0]))
+            {
+                Console.WriteLine("the plugin's window is not active: type open");
+                return false;
+            }
             switch (command[0])
             {
                 case "click":
