@@ -2228,8 +2228,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         /// Reads the grabber configuration to find the location file, poster folder, trailer folder
         /// and movie data file, then loads the movie data and the box office and coming soon lists.
         /// xmlLoaded is set true as soon as the four paths are read, and each later failure sets it
-        /// back to false. If the configuration file does not exist, xmlLoaded keeps whatever value
-        /// it had before.
+        /// back to false. A configuration file that does not exist is reported the same way.
         /// </summary>
         private void loadXML(bool firstload)
         {
@@ -2301,6 +2300,11 @@ namespace MediaPortal.GUI.ShowTimesGUI
                     okDialog("Unable to load XML files", "Can't load " + PluginSettings.grabberCfgXml, string.Empty, string.Empty);
                     xmlLoaded = false;
                 }
+            }
+            else
+            {
+                okDialog("Unable to load XML files", "Can't load " + PluginSettings.grabberCfgXml, string.Empty, string.Empty);
+                xmlLoaded = false;
             }
         }
     }

@@ -67,7 +67,7 @@ namespace MediaPortal.GUI.Library
             return true;
         }
 
-        internal GUIControl GetControl(int id)
+        public GUIControl GetControl(int id)
         {
             return Controls.Find(control => control.GetID == id);
         }
@@ -140,8 +140,11 @@ namespace MediaPortal.GUI.Library
 
         public static void ActivateWindow(int windowId)
         {
-            history.Push(ActiveWindow);
-            ActiveWindow = windowId;
+            if (ActiveWindow != windowId)
+            {
+                history.Push(ActiveWindow);
+                ActiveWindow = windowId;
+            }
             windows[windowId].PageLoad();
         }
 
