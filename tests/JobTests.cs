@@ -42,8 +42,8 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Assert.Equal(GUIFacadeControl.Layout.List, Facade.CurrentLayout);
             Assert.Equal("Ruth Alder", Property("#st_director"));
             Assert.Equal("Idris Vale, Mei Chen", Property("#st_starring"));
-            Assert.Equal(Path.Combine("stubs/grabber/posters", "copper_sky.jpg"), Property("#st_poster"));
-            Assert.Equal(Path.Combine("stubs/grabber/posters", "copper_sky_bg.jpg"), Property("#st_backdrop"));
+            Assert.Equal(Path.Combine("stubs/grabber/posters", "copper_sky.png"), Property("#st_poster"));
+            Assert.Equal(Path.Combine("stubs/grabber/posters", "copper_sky_bg.png"), Property("#st_backdrop"));
             Assert.Equal("Now Showing", Property("#currentmodule"));
             DateTime nextPoll = new DateTime(2026, 12, 15, 6, 0, 0);
             Assert.Equal("Next Update\n" + nextPoll.ToLongDateString() + "\n@" + nextPoll.ToShortTimeString(), Property("#showtimes_nextupdate"));
@@ -83,12 +83,12 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
         {
             Select(3);
             Assert.Equal("Paul Sato", Property("#st_director"));
-            Assert.Equal(Path.Combine("stubs/grabber/posters", "long_meadow.jpg"), Property("#st_poster"));
+            Assert.Equal(Path.Combine("stubs/grabber/posters", "long_meadow.png"), Property("#st_poster"));
 
             Click(50);
             Assert.False(Control(50).Visible);
             Assert.Equal("The Long Meadow", Property("#st_title"));
-            Assert.Equal(Path.Combine("stubs/grabber/posters", "long_meadow.jpg"), ((GUIImage)Control(24)).FileName);
+            Assert.Equal(Path.Combine("stubs/grabber/posters", "long_meadow.png"), ((GUIImage)Control(24)).FileName);
             Assert.True(Control(41).Disabled);
             Assert.True(Control(42).Visible && Control(43).Visible);
 
@@ -161,7 +161,7 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Assert.Equal("Coming Soon: 2027-01-15", Property("#st_extra"));
             Select(1);
             Assert.Equal("Coming Soon: 2027-02-05", Property("#st_extra"));
-            Assert.Equal(Path.Combine("stubs/grabber/posters", "winter_crossing.jpg"), Property("#st_poster"));
+            Assert.Equal(Path.Combine("stubs/grabber/posters", "winter_crossing.png"), Property("#st_poster"));
         }
 
         [Fact]
