@@ -299,6 +299,7 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Act(Action.ActionType.ACTION_PREVIOUS_MENU);
             Assert.True(Control(50).Visible && !Control(50).Disabled);
             Assert.Equal(4, Items.Length);
+            Assert.Equal("View: List", Control(2).Label);
 
             Click(3);
             Click(50);
