@@ -303,6 +303,11 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
 
             Click(3);
             Click(50);
+            string[] dates = Items;
+            string theater = Property("#st_theater");
+            Open();
+            Assert.Equal(dates, Items);
+            Assert.Equal(theater, Property("#st_theater"));
             Click(50);
             Assert.Equal(new[] { "Harbor Lights", "Copper Sky" }, Items);
             Act(Action.ActionType.ACTION_PREVIOUS_MENU);

@@ -74,6 +74,7 @@ namespace MediaPortal.GUI.Library
 
         internal void PageLoad()
         {
+            Controls.ForEach(control => control.Focus = false);
             OnPageLoad();
         }
 
