@@ -29,7 +29,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get release date for a movie
         public static String GetReleaseDate(String MovieName)
         {
-            String XPath = String.Format("/MediaLibrary/ComingSoon[contains(MediaName,\"{0}\")]/Date", MovieName);
+            String XPath = String.Format("/MediaLibrary/ComingSoon[MediaName={0}]/Date", ShowTimesGUI.XPathLiteral(MovieName));
             System.Xml.XmlNode xn = null;
             try
             {

@@ -31,7 +31,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get one element of a movie's details
         private static String GetMovieElement(String MovieName, String Element)
         {
-            String XPath = String.Format("/MediaLibrary/Movies[contains(MediaName,\"{0}\")]/{1}", MovieName, Element);
+            String XPath = String.Format("/MediaLibrary/Movies[contains(MediaName,{0})]/{1}", ShowTimesGUI.XPathLiteral(MovieName), Element);
             System.Xml.XmlNode xn = null;
             try
             {
@@ -119,7 +119,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         public static String GetShowTimes(String MovieName)
         {
             String ShowTimes = "";
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")]", MovieName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})]", ShowTimesGUI.XPathLiteral(MovieName));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {

@@ -2096,6 +2096,23 @@ namespace MediaPortal.GUI.ShowTimesGUI
         }
 
         /// <summary>
+        /// Quotes a value as an XPath string literal that keeps any quote in it: in double quotes,
+        /// else in single quotes, else joined by concat(). For example, a"b gives 'a"b'.
+        /// </summary>
+        public static string XPathLiteral(string value)
+        {
+            if (!value.Contains("\""))
+            {
+                return "\"" + value + "\"";
+            }
+            if (!value.Contains("'"))
+            {
+                return "'" + value + "'";
+            }
+            return "concat(\"" + value.Replace("\"", "\", '\"', \"") + "\")";
+        }
+
+        /// <summary>
         /// Reloads the listing data when another writer changes #showtimes_nextupdate. When this
         /// class writes that property itself, it sets mChangingNextUpdate first. This handler then
         /// only clears the flag and skips the reload, so the plugin's own label update does not

@@ -30,7 +30,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get showtimes by moviename
         public static String GetShowTimes(String MovieName)
         {
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")]/Times", MovieName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})]/Times", ShowTimesGUI.XPathLiteral(MovieName));
             System.Xml.XmlNode xn = null;
             try
             {
@@ -45,7 +45,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get showtimes by moviename and theatername
         public static String GetShowTimes(String MovieName, String TheaterName)
         {
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")][contains(Name,\"{1}\")]/Times", MovieName, TheaterName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})][contains(Name,{1})]/Times", ShowTimesGUI.XPathLiteral(MovieName), ShowTimesGUI.XPathLiteral(TheaterName));
             System.Xml.XmlNode xn = null;
             try
             {
@@ -60,7 +60,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get showtimes by moviename, theatername and date
         public static String GetShowTimes(String MovieName, String TheaterName, String showDate)
         {
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")][contains(Name,\"{1}\")][contains(Date,\"{2}\")]/Times", MovieName, TheaterName, showDate);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})][contains(Name,{1})][contains(Date,{2})]/Times", ShowTimesGUI.XPathLiteral(MovieName), ShowTimesGUI.XPathLiteral(TheaterName), ShowTimesGUI.XPathLiteral(showDate));
             System.Xml.XmlNode xn = null;
             try
             {
@@ -78,13 +78,14 @@ namespace MediaPortal.GUI.ShowTimesGUI
             String[] Dates = new String[200];
 
             Int32 i = 0;
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")]/Date", MovieName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})]/Date", ShowTimesGUI.XPathLiteral(MovieName));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {
                 RecentChildNodes = ShowTimesGUI.movieXML.SelectNodes(XPath);
             }
             catch { }
+            Array.Resize(ref Dates, RecentChildNodes.Count);      // room for every node
             foreach (XmlNode RecentNode in RecentChildNodes)
             {
                 Dates[i] = RecentNode.InnerText;
@@ -100,13 +101,14 @@ namespace MediaPortal.GUI.ShowTimesGUI
             String[] Dates = new String[200];
 
             Int32 i = 0;
-            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,\"{0}\")]/Date", TheaterName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,{0})]/Date", ShowTimesGUI.XPathLiteral(TheaterName));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {
                 RecentChildNodes = ShowTimesGUI.movieXML.SelectNodes(XPath);
             }
             catch { }
+            Array.Resize(ref Dates, RecentChildNodes.Count + 1);      // room for every node and the blank last element
             foreach (XmlNode RecentNode in RecentChildNodes)
             {
                 Dates[i] = RecentNode.InnerText;
@@ -126,13 +128,14 @@ namespace MediaPortal.GUI.ShowTimesGUI
             String[] Dates = new String[200];
 
             Int32 i = 0;
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")][contains(Name,\"{1}\")]/Date", MovieName, TheaterName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})][contains(Name,{1})]/Date", ShowTimesGUI.XPathLiteral(MovieName), ShowTimesGUI.XPathLiteral(TheaterName));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {
                 RecentChildNodes = ShowTimesGUI.movieXML.SelectNodes(XPath);
             }
             catch { }
+            Array.Resize(ref Dates, RecentChildNodes.Count + 1);      // room for every node and the blank last element
             foreach (XmlNode RecentNode in RecentChildNodes)
             {
                 // movie must have showtimes else NA
@@ -151,7 +154,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         // get FIRST show date for a theater
         public static String GetFirstShowDate(String TheaterName)
         {
-            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,\"{0}\")][position() = 1]/Date", TheaterName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,{0})][position() = 1]/Date", ShowTimesGUI.XPathLiteral(TheaterName));
             System.Xml.XmlNode xn = null;
             try
             {
@@ -169,13 +172,14 @@ namespace MediaPortal.GUI.ShowTimesGUI
             String[] Theaters = new String[200];
 
             Int32 i = 0;
-            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,\"{0}\")]/Name", MovieName);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(MediaName,{0})]/Name", ShowTimesGUI.XPathLiteral(MovieName));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {
                 RecentChildNodes = ShowTimesGUI.movieXML.SelectNodes(XPath);
             }
             catch { }
+            Array.Resize(ref Theaters, RecentChildNodes.Count + 1);      // room for every node and the blank last element
             foreach (XmlNode RecentNode in RecentChildNodes)
             {
                 Theaters[i] = RecentNode.InnerText;
@@ -193,7 +197,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
             Int32 i = 0;
             Array.Resize(ref Movies, 200);      // ensure valid size if previous call had many movies
 
-            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,\"{0}\")][contains(Date,\"{1}\")]/MediaName", TheaterName, firstDate);
+            String XPath = String.Format("/MediaLibrary/Locations[contains(Name,{0})][contains(Date,{1})]/MediaName", ShowTimesGUI.XPathLiteral(TheaterName), ShowTimesGUI.XPathLiteral(firstDate));
             System.Xml.XmlNodeList RecentChildNodes = null;
             try
             {

@@ -105,7 +105,16 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             url = url.Remove(url.Length - 1, 1 );
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
+            // a request with no host to forward to is refused
+            Uri target;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out target))
+            {
+                context.Response.StatusCode = 400;
+                context.Response.Close();
+                return;
+            }
+
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(target);
 
             // Copy headers, except Host.
             foreach (String key in request.Headers.AllKeys)
@@ -152,13 +161,22 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
                 clientResponse.StatusCode = (Int32)webResponse.StatusCode;
                 clientResponse.ContentType = webResponse.ContentType;
-                clientResponse.ContentLength64 = webResponse.ContentLength;
+                // an upstream answer with no length (-1) is sent on chunked
+                if (webResponse.ContentLength >= 0)
+                    clientResponse.ContentLength64 = webResponse.ContentLength;
                 clientResponse.ProtocolVersion = webResponse.ProtocolVersion;
                 clientResponse.KeepAlive = true;
             }
-            catch (WebException)
+            catch (WebException wex)
             {
-                // ignored, a missing response is handled below
+                // an error status is passed on, a missing response is handled below
+                if (wex.Response != null)
+                {
+                    clientResponse.StatusCode = (Int32)((HttpWebResponse)wex.Response).StatusCode;
+                    wex.Response.Close();
+                    clientResponse.Close();
+                    return;
+                }
             }
 
             if (!webRequest.HaveResponse || webResponse == null)
@@ -173,29 +191,39 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             Byte[] buffer = new Byte[_buffer];
             Int32 read;
-            while ((read = webResponseStream.Read(buffer, 0, buffer.Length)) > 0)
+            try
             {
-                try
+                while ((read = webResponseStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    clientResponseStream.Write(buffer, 0, read);
-                }
-                catch (HttpListenerException hlex)
-                {
-                    switch (hlex.ErrorCode)
+                    try
                     {
-                        // The I/O operation has been aborted because of either a thread exit or an application request
-                        case 64:
-                        case 1229:
-                            // we should ignore this one?!
-                            break;
-                        default:
-                            break;
+                        clientResponseStream.Write(buffer, 0, read);
                     }
-                    break;
+                    catch (HttpListenerException hlex)
+                    {
+                        switch (hlex.ErrorCode)
+                        {
+                            // The I/O operation has been aborted because of either a thread exit or an application request
+                            case 64:
+                            case 1229:
+                                // we should ignore this one?!
+                                break;
+                            default:
+                                break;
+                        }
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // the client can take no more, so stop reading
+                        break;
+                    }
                 }
-                catch (Exception)
-                {
-                }
+            }
+            catch (Exception)
+            {
+                // the upstream stream broke off, so the client must not take what it got for the whole
+                clientResponse.Abort();
             }
 
             webResponseStream.Close();

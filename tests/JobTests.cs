@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using MediaPortal.GUI.Library;
 using Xunit;
 using static MediaPortal.GUI.ShowTimesGUI.Tests.Host;
@@ -116,6 +117,17 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Assert.Equal("Midnight Orchard", Property("#st_title"));
             Assert.Equal("10:30pm", Property("#st_showtimes"));
             Assert.Equal("10:30pm", Control(46).Label);
+
+            Reset();
+            string locations = Path.Combine(Path.GetTempPath(), "showtimes-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(locations, File.ReadAllText("stubs/grabber/Locations.xml").Replace("Riverside 8", "Riverside \"8\""));
+            UseData("stubs/grabber/Locations.xml", locations, "Riverside 8", "Riverside \"8\"");
+            Announce();
+            Click(3);
+            Select(1);
+            Click(50);
+            Click(50);
+            Assert.Equal(new[] { "The Long Meadow", "Midnight Orchard" }, Items);
         }
 
         [Fact]
@@ -138,6 +150,22 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Assert.Equal("12:30pm 6:45pm", Property("#st_showtimes"));
             Assert.Equal("Grand Cinema", Property("#st_theater"));
             Assert.Equal("12:30pm 6:45pm", Control(46).Label);
+
+            Reset();
+            UseData("Harbor Lights", "Harbor \"Lights\"");
+            Announce();
+            Click(3);
+            Click(3);
+            Select(1);
+            Click(50);
+            Assert.Equal("Lena Marsh", Property("#st_director"));
+            Click(40);
+            Assert.Equal(new[] { "All Theaters", "Grand Cinema", "Starlight Drive-In" }, Items);
+            Assert.Contains("Grand Cinema, 2026-12-14: 1:00pm 4:00pm 7:15pm", Click(50));
+            Click(40);
+            Select(1);
+            Click(50);
+            Assert.Equal(new[] { "2026-12-14", "2026-12-15" }, Items);
         }
 
         [Fact]
@@ -192,6 +220,17 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Assert.Contains("User-Agent: QuickTime/7.6.4", request);
             Assert.Contains("Copper Sky: got 4096 bytes of http://localhost:", output);
             Assert.Equal("Copper Sky (Trailer)", Property("#Play.Current.Title"));
+
+            port = Serve(received => "HTTP/1.1 200 OK\r\nContent-Type: video/quicktime\r\nTransfer-Encoding: chunked\r\n\r\n1000\r\n" + new string('v', 4096) + "\r\n0\r\n\r\n");
+            UseData("http://trailers.apple.com/movies/copper_sky/", "http://localhost:" + port + "/apple.com/");
+            Announce();
+            Click(50);
+            output = Click(41);
+            Assert.Contains("Copper Sky: got 4096 bytes of http://localhost:", output);
+
+            string proxy = output.Substring(output.IndexOf("http://localhost:")).Split('/')[2];
+            WebException refused = Assert.Throws<WebException>(() => WebRequest.Create("http://" + proxy + "/").GetResponse());
+            Assert.Equal(HttpStatusCode.BadRequest, ((HttpWebResponse)refused.Response).StatusCode);
         }
 
         [Fact]
@@ -202,6 +241,12 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             Announce();
             Click(50);
             Assert.Contains("Unable to play the selected video trailer.", Click(41));
+
+            port = Serve(received => "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n1000\r\n" + new string('v', 4096) + "\r\nZZ\r\n");
+            UseData("http://trailers.apple.com/movies/copper_sky/", "http://localhost:" + port + "/apple.com/");
+            Announce();
+            Click(50);
+            Assert.True(Task.Run(() => Click(41)).Wait(10000), "The player still waits on a stream that broke off.");
 
             Act(Action.ActionType.ACTION_PREVIOUS_MENU);
             Select(2);

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 using static MediaPortal.GUI.ShowTimesGUI.Tests.Host;
 
@@ -39,6 +41,13 @@ namespace MediaPortal.GUI.ShowTimesGUI.Tests
             UseData("<Times>9:00pm</Times>", "<Times></Times>");
             Announce();
             Assert.Empty(TheaterInfo.GetShowDates("Harbor Lights", "Starlight Drive-In"));
+
+            UseData("<MediaLibrary>", "<MediaLibrary>" + String.Concat(Enumerable.Range(0, 200).Select(day => "<Locations><Name>Grand Cinema</Name><MediaName>Copper Sky</MediaName><Date>" + new DateTime(2027, 1, 1).AddDays(day).ToString("yyyy-MM-dd") + "</Date><Times>1:00pm</Times></Locations>")));
+            Announce();
+            Assert.Equal(202, TheaterInfo.GetShowDates("Copper Sky").Length);
+            Assert.Equal(202, TheaterInfo.GetUniqueShowDates("Grand Cinema").Length);
+            Assert.Equal(201, TheaterInfo.GetShowDates("Copper Sky", "Grand Cinema").Length);
+            Assert.Equal(new[] { "Grand Cinema", "Riverside 8", "Starlight Drive-In" }, TheaterInfo.GetTheatersByMovie("Copper Sky"));
         }
 
         [Fact]
