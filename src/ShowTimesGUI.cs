@@ -422,7 +422,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 }
                 else if (movOrTheater == false && theaterDatesShown == false && getShowTimes == true && showMoviesForTheater == false)
                 {
-                    get_ShowTimes();
+                    OnShowTimes();
                 }
                 else if (movOrTheater == false && theaterDatesShown == true && getShowTimes == true && showMoviesForTheater == false)
                 {
@@ -1048,7 +1048,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 #region button_showTimes
                 if (control == btnShowTimes)
                 {
-                    get_ShowTimes();
+                    OnShowTimes();
                 }
                 #endregion
 
@@ -1169,17 +1169,17 @@ namespace MediaPortal.GUI.ShowTimesGUI
                     // title and artwork are refreshed.
                     if (showMoviesForTheater == true || getShowTimes == true)
                     {
-                        string temp_date = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
-                        if (temp_date == "")
+                        string showTimes = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
+                        if (showTimes == "")
                         {
                             GUIPropertyManager.SetProperty("#st_showtimes", string.Empty);
                         }
                         else
                         {
-                            GUIPropertyManager.SetProperty("#st_showtimes", temp_date);
+                            GUIPropertyManager.SetProperty("#st_showtimes", showTimes);
                         }
 
-                        GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, temp_date);
+                        GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, showTimes);
                         TheaterInfo.GetMoviesByTheater(selectedTheaterName, selectedMovieDate);
 
                         GUIPropertyManager.SetProperty("#st_theater", selectedTheaterName);
@@ -1256,8 +1256,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
                         {
                             showtimesmenu.Reset();
                             showtimesmenu.SetHeading(selectedMovieName);
-                            string temp_date = MovieInfo.GetShowTimes(selectedMovieName);
-                            showtimesmenu.SetText(temp_date);
+                            showtimesmenu.SetText(MovieInfo.GetShowTimes(selectedMovieName));
                             showtimesmenu.DoModal(GetID);
                         }
                         finally
@@ -1340,17 +1339,17 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             if (selectedTheaterName != "" && selectedMovieDate != "")
             {
-                string temp_date = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
-                if (temp_date == "")
+                string showTimes = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
+                if (showTimes == "")
                 {
                     GUIPropertyManager.SetProperty("#st_showtimes", string.Empty);
                 }
                 else
                 {
-                    GUIPropertyManager.SetProperty("#st_showtimes", temp_date);
+                    GUIPropertyManager.SetProperty("#st_showtimes", showTimes);
                 }
 
-                GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, temp_date);
+                GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, showTimes);
             }
             else
             {
@@ -2090,9 +2089,9 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 result.Sort();
             }
 
-            string[] itemsWONuls = new String[result.Count];
-            result.CopyTo(itemsWONuls);
-            return itemsWONuls;
+            string[] uniqueItems = new String[result.Count];
+            result.CopyTo(uniqueItems);
+            return uniqueItems;
         }
 
         /// <summary>
@@ -2171,12 +2170,12 @@ namespace MediaPortal.GUI.ShowTimesGUI
         /// </summary>
         private void okDialog(string header, string text2, string text3, string text4)
         {
-            GUIDialogOK dlgYesNo = (GUIDialogOK)GUIWindowManager.GetWindow((int)Window.WINDOW_DIALOG_OK);
-            dlgYesNo.SetHeading(header);
-            dlgYesNo.SetLine(1, text2);
-            dlgYesNo.SetLine(2, text3);
-            dlgYesNo.SetLine(3, text4);
-            dlgYesNo.DoModal(GetID);
+            GUIDialogOK dlgOK = (GUIDialogOK)GUIWindowManager.GetWindow((int)Window.WINDOW_DIALOG_OK);
+            dlgOK.SetHeading(header);
+            dlgOK.SetLine(1, text2);
+            dlgOK.SetLine(2, text3);
+            dlgOK.SetLine(3, text4);
+            dlgOK.DoModal(GetID);
         }
 
         /// <summary>
@@ -2196,8 +2195,8 @@ namespace MediaPortal.GUI.ShowTimesGUI
         }
         #endregion
 
-        #region get_ShowTimes
-        private void get_ShowTimes()
+        #region OnShowTimes
+        private void OnShowTimes()
         {
             // Pressing showtimes from the movie list enters showtimes mode. In a theater's movie
             // list, only the showtimes label is refreshed.
@@ -2208,17 +2207,17 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             if (showMoviesForTheater == true)
             {
-                string temp_date = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
-                if (temp_date == "")
+                string showTimes = TheaterInfo.GetShowTimes(selectedMovieName, selectedTheaterName, selectedMovieDate);
+                if (showTimes == "")
                 {
                     GUIPropertyManager.SetProperty("#st_showtimes", string.Empty);
                 }
                 else
                 {
-                    GUIPropertyManager.SetProperty("#st_showtimes", temp_date);
+                    GUIPropertyManager.SetProperty("#st_showtimes", showTimes);
                 }
 
-                GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, temp_date);
+                GUIControl.SetControlLabel(GetID, ShowTimesCtl.GetID, showTimes);
             }
             else
             {

@@ -14,17 +14,15 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
         public static void GetTheaters()
         {
-            String Values;
             System.Xml.XmlDocument ThisConfig = new XmlDocument();
             ThisConfig.Load(ShowTimesGUI.LOCFILE);
 
             // Xml has changed - active theatres are listed in a seperate node
-            System.Xml.XmlNode ActiveNodes = ThisConfig.SelectSingleNode("/child::LocationList/child::LocationDetails/child::Active");
-            if (ActiveNodes == null)
+            System.Xml.XmlNode ActiveNode = ThisConfig.SelectSingleNode("/child::LocationList/child::LocationDetails/child::Active");
+            if (ActiveNode == null)
                 return;
 
-            Values = ActiveNodes.InnerText;
-            Theaters = Values.Split('|');
+            Theaters = ActiveNode.InnerText.Split('|');
         }
 
         // get showtimes by moviename
