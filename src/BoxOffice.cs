@@ -23,7 +23,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
             foreach (System.Xml.XmlNode RecentNode in RecentChildNodes)
             {
                 Movies[i] = RecentNode.InnerText;
-                Values[i] = ((i + 1)).ToString() + ": " + RecentNode.InnerText + " - " + RecentNode.ParentNode.SelectSingleNode("Receipts").InnerText;
+                Values[i] = (i + 1).ToString() + ": " + RecentNode.InnerText + " - " + RecentNode.ParentNode.SelectSingleNode("Receipts").InnerText;
                 i++;
             }
 

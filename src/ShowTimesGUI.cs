@@ -276,8 +276,8 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             using (MediaPortal.Profile.Settings xmlreader = new MediaPortal.Profile.Settings("MediaPortal.xml"))
             {
-                GUI_PLUGIN_NAME = xmlreader.GetValueAsString(PLUGIN_NAME, "pluginName", "ShowTimes").ToString();
-                GUI_NEXTREFRESH_MULTILINE = xmlreader.GetValueAsString(PLUGIN_NAME, "NextPollMultiline", "true").ToString();
+                GUI_PLUGIN_NAME = xmlreader.GetValueAsString(PLUGIN_NAME, "pluginName", "ShowTimes");
+                GUI_NEXTREFRESH_MULTILINE = xmlreader.GetValueAsString(PLUGIN_NAME, "NextPollMultiline", "true");
                 mView = xmlreader.GetValueAsInt(PLUGIN_NAME, "DefaultView", 2);
             }
 
@@ -302,7 +302,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         /// </summary>
         private bool PropertyIsNull(string name)
         {
-            return (String.IsNullOrEmpty(GUIPropertyManager.GetProperty((name))) || GUIPropertyManager.GetProperty((name)).Trim() == "");
+            return (String.IsNullOrEmpty(GUIPropertyManager.GetProperty(name)) || GUIPropertyManager.GetProperty(name).Trim() == "");
         }
         /// <summary>
         /// Rebuilds the screen from the static flags, which survive leaving and re-entering the
@@ -1459,12 +1459,6 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             if (facadeView.SelectedListItem != null)
             {
-                string cover_img = facadeView.SelectedListItem.ThumbnailImage;
-                if (cover_img.Equals(String.Empty) || cover_img.Equals(NA))
-                {
-                    cover_img = GUIGraphicsContext.Skin + @"\media\defaultVideoBig.png";
-                }
-
                 GUIPropertyManager.SetProperty("#selecteditem", facadeView.SelectedListItem.Label);
                 PublishArtwork(facadeView.SelectedListItem.Label);
             }
@@ -1503,12 +1497,6 @@ namespace MediaPortal.GUI.ShowTimesGUI
 
             if (facadeView.SelectedListItem != null)
             {
-                string cover_img = facadeView.SelectedListItem.ThumbnailImage;
-                if (cover_img.Equals(String.Empty) || cover_img.Equals(NA))
-                {
-                    cover_img = GUIGraphicsContext.Skin + @"\media\defaultVideoBig.png";
-                }
-
                 GUIPropertyManager.SetProperty("#selecteditem", facadeView.SelectedListItem.Label);
                 PublishArtwork(facadeView.SelectedListItem.Label);
             }
