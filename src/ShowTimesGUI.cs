@@ -106,7 +106,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
             public MapSettings()
             {
                 _SortBy = 0;
-                _ViewAs = 2;
+                _ViewAs = (int)View.BigIcons;
                 _SortAscending = true;
             }
 
@@ -141,7 +141,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
         static bool showTheater = false;
         static bool showBoxOffice = false;
         static bool showComingSoon = false;
-        static int mView = 2;
+        static int mView = (int)View.BigIcons;
         static bool mBO = true;
         static bool mCS = true;
 
@@ -278,7 +278,7 @@ namespace MediaPortal.GUI.ShowTimesGUI
             {
                 GUI_PLUGIN_NAME = xmlreader.GetValueAsString(PLUGIN_NAME, "pluginName", "ShowTimes");
                 GUI_NEXTREFRESH_MULTILINE = xmlreader.GetValueAsString(PLUGIN_NAME, "NextPollMultiline", "true");
-                mView = xmlreader.GetValueAsInt(PLUGIN_NAME, "DefaultView", 2);
+                mView = xmlreader.GetValueAsInt(PLUGIN_NAME, "DefaultView", (int)View.BigIcons);
             }
 
             loadXML(true);
@@ -1428,33 +1428,33 @@ namespace MediaPortal.GUI.ShowTimesGUI
         /// </summary>
         private void OnButtonOne()
         {
-            if (mapSettings.ViewAs == 1)
+            if (mapSettings.ViewAs == (int)View.Icons)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(417));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.LargeIcons;
-                mapSettings.ViewAs = 2;
-                mView = 2;
+                mapSettings.ViewAs = (int)View.BigIcons;
+                mView = (int)View.BigIcons;
             }
-            else if (mapSettings.ViewAs == 2)
+            else if (mapSettings.ViewAs == (int)View.BigIcons)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(733));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.Filmstrip;
-                mapSettings.ViewAs = 3;
-                mView = 3;
+                mapSettings.ViewAs = (int)View.Filmstrip;
+                mView = (int)View.Filmstrip;
             }
-            else if (mapSettings.ViewAs == 3)
+            else if (mapSettings.ViewAs == (int)View.Filmstrip)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
-                mapSettings.ViewAs = 0;
-                mView = 0;
+                mapSettings.ViewAs = (int)View.List;
+                mView = (int)View.List;
             }
             else
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
-                mapSettings.ViewAs = 1;
-                mView = 1;
+                mapSettings.ViewAs = (int)View.Icons;
+                mView = (int)View.Icons;
             }
 
             if (facadeView.SelectedListItem != null)
@@ -1470,29 +1470,29 @@ namespace MediaPortal.GUI.ShowTimesGUI
         /// </summary>
         private void SetButtonOne()
         {
-            if (mView == 1)
+            if (mView == (int)View.Icons)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
-                mapSettings.ViewAs = 1;
+                mapSettings.ViewAs = (int)View.Icons;
             }
-            else if (mView == 0)
+            else if (mView == (int)View.List)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
-                mapSettings.ViewAs = 0;
+                mapSettings.ViewAs = (int)View.List;
             }
-            else if (mView == 3)
+            else if (mView == (int)View.Filmstrip)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(733));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.Filmstrip;
-                mapSettings.ViewAs = 3;
+                mapSettings.ViewAs = (int)View.Filmstrip;
             }
             else
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(417));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.LargeIcons;
-                mapSettings.ViewAs = 2;
+                mapSettings.ViewAs = (int)View.BigIcons;
             }
 
             if (facadeView.SelectedListItem != null)
@@ -1566,29 +1566,29 @@ namespace MediaPortal.GUI.ShowTimesGUI
                 GUIControl.SetControlLabel(GetID, btnMovieTheaters.GetID, GUILocalizeStrings.Get(2));
 
                 // Always switch back to the layout selected by user
-                if (mapSettings.ViewAs == 0)
+                if (mapSettings.ViewAs == (int)View.List)
                 {
                     GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
-                    mapSettings.ViewAs = 0;
+                    mapSettings.ViewAs = (int)View.List;
                 }
-                else if (mapSettings.ViewAs == 1)
+                else if (mapSettings.ViewAs == (int)View.Icons)
                 {
                     GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
-                    mapSettings.ViewAs = 1;
+                    mapSettings.ViewAs = (int)View.Icons;
                 }
-                else if (mapSettings.ViewAs == 3)
+                else if (mapSettings.ViewAs == (int)View.Filmstrip)
                 {
                     GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(733));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.Filmstrip;
-                    mapSettings.ViewAs = 3;
+                    mapSettings.ViewAs = (int)View.Filmstrip;
                 }
                 else
                 {
                     GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(417));
                     facadeView.CurrentLayout = GUIFacadeControl.Layout.LargeIcons;
-                    mapSettings.ViewAs = 2;
+                    mapSettings.ViewAs = (int)View.BigIcons;
                 }
 
                 theaterDatesShown = false;
@@ -1649,29 +1649,29 @@ namespace MediaPortal.GUI.ShowTimesGUI
             GUIControl.ShowControl(GetID, btnMovieTheaters.GetID);
 
             // Always switch back to the layout selected by user
-            if (mapSettings.ViewAs == 0)
+            if (mapSettings.ViewAs == (int)View.List)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
-                mapSettings.ViewAs = 0;
+                mapSettings.ViewAs = (int)View.List;
             }
-            else if (mapSettings.ViewAs == 1)
+            else if (mapSettings.ViewAs == (int)View.Icons)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
-                mapSettings.ViewAs = 1;
+                mapSettings.ViewAs = (int)View.Icons;
             }
-            else if (mapSettings.ViewAs == 3)
+            else if (mapSettings.ViewAs == (int)View.Filmstrip)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(733));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.Filmstrip;
-                mapSettings.ViewAs = 3;
+                mapSettings.ViewAs = (int)View.Filmstrip;
             }
             else
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(417));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.LargeIcons;
-                mapSettings.ViewAs = 2;
+                mapSettings.ViewAs = (int)View.BigIcons;
             }
 
             theaterDatesShown = false;
@@ -1731,29 +1731,29 @@ namespace MediaPortal.GUI.ShowTimesGUI
             GUIControl.ShowControl(GetID, btnMovieTheaters.GetID);
 
             // Always switch back to the layout selected by user
-            if (mapSettings.ViewAs == 0)
+            if (mapSettings.ViewAs == (int)View.List)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(101));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.List;
-                mapSettings.ViewAs = 0;
+                mapSettings.ViewAs = (int)View.List;
             }
-            else if (mapSettings.ViewAs == 1)
+            else if (mapSettings.ViewAs == (int)View.Icons)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(100));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.SmallIcons;
-                mapSettings.ViewAs = 1;
+                mapSettings.ViewAs = (int)View.Icons;
             }
-            else if (mapSettings.ViewAs == 3)
+            else if (mapSettings.ViewAs == (int)View.Filmstrip)
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(733));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.Filmstrip;
-                mapSettings.ViewAs = 3;
+                mapSettings.ViewAs = (int)View.Filmstrip;
             }
             else
             {
                 GUIControl.SetControlLabel(GetID, buttonOne.GetID, GUILocalizeStrings.Get(417));
                 facadeView.CurrentLayout = GUIFacadeControl.Layout.LargeIcons;
-                mapSettings.ViewAs = 2;
+                mapSettings.ViewAs = (int)View.BigIcons;
             }
 
             theaterDatesShown = false;
